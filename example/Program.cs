@@ -37,6 +37,17 @@ public static class Program
         return obj;
     }
 
+    // holds a_keys for a_frames frames of 1/60 s
+    public static void Hold(int a_frames, params KeyCode[] a_keys)
+    {
+        Host.keys.Clear();
+        Host.keys.UnionWith(a_keys);
+        for (int i = 0; i < a_frames; i++)
+        {
+            Host.Step(1.0f / 60.0f);
+        }
+    }
+
     public static void Main()
     {
         BuildScene();
@@ -51,12 +62,8 @@ public static class Program
                 Console.WriteLine("skipped: write KEYS FRAMES, such as W,LeftShift 30 or - 10");
                 continue;
             }
-            Host.keys.Clear();
-            Host.keys.UnionWith(keys);
-            for (int i = 0; i < count; i++, frames++)
-            {
-                Host.Step(1.0f / 60.0f);
-            }
+            Hold(count, keys);
+            frames += count;
             GameObject player = GameObject.Find("Player");
             GameObject prey = GameObject.Find("Prey");
             AudioSource audio = player.GetComponent<AudioSource>();

@@ -9,20 +9,10 @@ public class JobTests
 {
     private static GameObject Find(string a_name) => GameObject.Find(a_name);
 
-    private static void Step(int a_frames, params KeyCode[] a_keys)
-    {
-        Host.keys.Clear();
-        Host.keys.UnionWith(a_keys);
-        for (int i = 0; i < a_frames; i++)
-        {
-            Host.Step(1.0f / 60.0f);
-        }
-    }
-
     private static Vector3 PositionAfterHolding(params KeyCode[] a_keys)
     {
         Program.BuildScene();
-        Step(60, a_keys);
+        Program.Hold(60, a_keys);
         return Find("Player").transform.position;
     }
 
@@ -41,14 +31,14 @@ public class JobTests
     public void Echo()
     {
         Program.BuildScene();
-        Step(10, KeyCode.D);
-        Step(1, KeyCode.Space);
+        Program.Hold(10, KeyCode.D);
+        Program.Hold(1, KeyCode.Space);
         Assert.Equal(Find("Player").transform.position, Find("Echo(Clone)").transform.position);
-        Step(10);
-        Step(1, KeyCode.Space);
+        Program.Hold(10);
+        Program.Hold(1, KeyCode.Space);
         Assert.InRange(Find("bpEcho").GetComponent<BarProgress>().barFill, 0.3f, 0.5f);
-        Step(20);
-        Step(1, KeyCode.Space);
+        Program.Hold(20);
+        Program.Hold(1, KeyCode.Space);
         Assert.Equal(2, Host.scene.FindAll(a_obj => a_obj.name == "Echo(Clone)").Count);
     }
 
@@ -57,12 +47,12 @@ public class JobTests
     {
         Program.BuildScene();
         AudioSource audio = Find("Player").GetComponent<AudioSource>();
-        Step(1, KeyCode.W);
+        Program.Hold(1, KeyCode.W);
         Assert.True(audio.isPlaying);
         Assert.Equal("run", audio.clip.name);
-        Step(40, KeyCode.W, KeyCode.LeftShift);
+        Program.Hold(40, KeyCode.W, KeyCode.LeftShift);
         Assert.Equal("walk", audio.clip.name);
-        Step(1);
+        Program.Hold(1);
         Assert.False(audio.isPlaying);
     }
 
@@ -70,12 +60,12 @@ public class JobTests
     public void EchoWave()
     {
         Program.BuildScene();
-        Step(1, KeyCode.Space);
+        Program.Hold(1, KeyCode.Space);
         Transform echo = Find("Echo(Clone)").transform;
-        Step(50);
+        Program.Hold(50);
         Assert.InRange(echo.localScale.x, 15.0f, 18.0f);
         Assert.NotNull(Find("Echo(Clone)"));
-        Step(60);
+        Program.Hold(60);
         Assert.Null(Find("Echo(Clone)"));
     }
 
@@ -85,11 +75,11 @@ public class JobTests
         Program.BuildScene();
         MeshRenderer wall = Find("Wall").GetComponent<MeshRenderer>();
         MeshRenderer rock = Find("Rock").GetComponent<MeshRenderer>();
-        Step(1, KeyCode.Space);
+        Program.Hold(1, KeyCode.Space);
         Assert.False(wall.enabled);
-        Step(20);
+        Program.Hold(20);
         Assert.True(wall.enabled);
-        Step(40);
+        Program.Hold(40);
         Assert.False(wall.enabled);
         Assert.False(rock.enabled);
     }
@@ -104,8 +94,8 @@ public class JobTests
         for (int i = 0; i < 30 && Find("Prey"); i++)
         {
             Find("Player").transform.position = Find("Prey").transform.position + new Vector3(0, 0, -2);
-            Step(1, KeyCode.Space);
-            Step(30);
+            Program.Hold(1, KeyCode.Space);
+            Program.Hold(30);
         }
         Console.SetOut(console);
         Assert.Null(Find("Prey"));
@@ -117,10 +107,10 @@ public class JobTests
     public void Flee()
     {
         Program.BuildScene();
-        Step(1);
+        Program.Hold(1);
         Transform player = Find("Player").transform;
         player.position = new Vector3(0, 0, 9);
-        Step(40);
+        Program.Hold(40);
         Assert.True(Vector3.Distance(player.position, Find("Prey").transform.position) > 4.5f);
     }
 
@@ -129,13 +119,13 @@ public class JobTests
     {
         Program.BuildScene();
         MeshRenderer prey = Find("Prey").GetComponent<MeshRenderer>();
-        Step(1, KeyCode.Space);
-        Step(100);
+        Program.Hold(1, KeyCode.Space);
+        Program.Hold(100);
         Assert.False(prey.enabled);
         bool shown = false;
         for (int i = 0; i < 400; i++)
         {
-            Step(1);
+            Program.Hold(1);
             shown |= prey.enabled;
         }
         Assert.True(shown);
