@@ -84,9 +84,25 @@ public class JobTests
         Assert.False(rock.enabled);
     }
 
+    // the fear bar 2 s after one echo from 2 units off the prey, at a_fps frames a second
+    private static float FearAfterOneEcho(int a_fps)
+    {
+        Program.BuildScene();
+        Program.Hold(1);
+        Find("Player").transform.position = Find("Prey").transform.position + new Vector3(0, 0, -2);
+        Host.keys.Add(KeyCode.Space);
+        for (int i = 0; i < 2 * a_fps; i++)
+        {
+            Host.Step(1.0f / a_fps);
+            Host.keys.Clear();
+        }
+        return Find("bpFear").GetComponent<BarProgress>().barFill;
+    }
+
     [Fact]
     public void Fear()
     {
+        Assert.InRange(FearAfterOneEcho(30) / FearAfterOneEcho(60), 0.6f, 1.5f);
         Program.BuildScene();
         TextWriter console = Console.Out;
         StringWriter log = new StringWriter();
@@ -108,10 +124,13 @@ public class JobTests
     {
         Program.BuildScene();
         Program.Hold(1);
+        // far from the origin, with the player on the prey's +x +z side
+        Transform prey = Find("Prey").transform;
+        prey.position = new Vector3(-20, 0, -20);
         Transform player = Find("Player").transform;
-        player.position = new Vector3(0, 0, 9);
-        Program.Hold(40);
-        Assert.True(Vector3.Distance(player.position, Find("Prey").transform.position) > 4.5f);
+        player.position = prey.position + new Vector3(2.1f, 0, 2.1f);
+        Program.Hold(60);
+        Assert.True(Vector3.Distance(player.position, prey.position) > 4.5f);
     }
 
     [Fact]

@@ -117,7 +117,7 @@ public class Prey : Echoable
         m_fearBar.barFill = m_fear / m_maxFear;
 
         m_fear = Mathf.Lerp(m_fear, m_targetFear, Time.deltaTime * 0.5f); //interpolate actual fear
-        m_targetFear += m_fearGravity; //add gravity
+        m_targetFear += m_fearGravity * Time.deltaTime * 60.0f; //add gravity, as per frame at 60 fps
         m_fearGravity = Mathf.Lerp(m_fearGravity, 0.0f, Time.deltaTime * (m_fearBrakingMultiplier * (1 - (GetFearMultiplier() * 0.5f)))); //remove gravity with brakes
 
         if(m_fear >= m_maxFear)
@@ -140,7 +140,7 @@ public class Prey : Echoable
     private void RunAway()
     {
         //if it can't move, reset it's location
-        if (Vector3.Distance(this.transform.position, m_lastPos) < 1.0f)
+        if (!m_runAwayTimer.running && Vector3.Distance(this.transform.position, m_lastPos) < 1.0f)
         {
             if (m_failedMoves < 3)
             {
@@ -153,17 +153,21 @@ public class Prey : Echoable
                 m_resetMovement = true;
             }
         }
+        else if (!m_runAwayTimer.running)
+        {
+            m_failedMoves = 0;
+        }
 
         //keeps general direction away from player (with noise movement)
         if(m_resetMovement == false)
         {
             Vector3 dir = (m_player.transform.position - this.transform.position).normalized;
             dir.y = 0;
-            float randAngle = Random.value * 90;
+            float randAngle = Random.value * 360;
             dir.x -= Mathf.Cos(randAngle * Mathf.Deg2Rad) * 1.0f;
             dir.z -= Mathf.Sin(randAngle * Mathf.Deg2Rad) * 1.0f;
 
-            m_agent.destination = -dir * 10.0f;
+            m_agent.destination = this.transform.position - dir * 10.0f;
             Debug.DrawRay(this.transform.position, -dir, Color.red);
 
             m_lastPos = this.transform.position;
