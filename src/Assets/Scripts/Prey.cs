@@ -185,7 +185,6 @@ public class Prey : Echoable
     {
         float minDist = m_fearIncreaseMultiplier;
         float maxDist = Vector3.Distance(this.transform.position, m_player.transform.position);
-        float distFactor = maxDist - minDist;
         return (1.0f / maxDist) * minDist;
     }
 
