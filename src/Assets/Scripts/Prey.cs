@@ -184,8 +184,8 @@ public class Prey : Echoable
     private float GetDistanceMultiplier()
     {
         float minDist = m_fearIncreaseMultiplier;
-        float maxDist = Vector3.Distance(this.transform.position, m_player.transform.position);
-        return (1.0f / maxDist) * minDist;
+        float distance = Vector3.Distance(this.transform.position, m_player.transform.position);
+        return (1.0f / distance) * minDist;
     }
 
     protected override void Show()
